@@ -108,6 +108,24 @@ public class TJSVariantRef
 
 	//==============================================================================
 	/// <summary>
+	/// 文字列に変換
+	/// </summary>
+	/// <returns></returns>
+	public unsafe string AsString()
+	{
+		byte[] buff = dll_.tmp_buff;
+		fixed( byte* ptr = buff )
+		{
+			dll_tjs_variant_.AsString( ref data_, new System.IntPtr( ptr ), buff.Length );
+		}
+
+		int length = Array.IndexOf( buff, (byte)0 );
+		return System.Text.Encoding.UTF8.GetString( buff, 0, length < 0 ? buff.Length : length );
+	}
+
+
+	//==============================================================================
+	/// <summary>
 	/// int型代入
 	/// </summary>
 	/// <param name="nums"></param>
