@@ -54,3 +54,51 @@ public class FileSystemTests
 		return System.Text.Encoding.UTF8.GetString( bytes );
 	}
 }
+
+public class ArchiveTests
+{
+	[Fact]
+	public void ArchiveFileSystemOpensEntries()
+	{
+		Native.Init();
+		string base_dir = Native.NewFolder();
+		MakeZip( Path.Combine( base_dir, "first.zip" ), "script/Start.ks", "first" );
+		MakeZip( Path.Combine( base_dir, "second.zip" ), "script/start.ks", "second", "sound/se/Click.ogg", "click" );
+		File.WriteAllText( Path.Combine( base_dir, "plain.zip" ), "not a zip" );
+
+		using( FileSystemArchive file_system = new FileSystemArchive() )
+		{
+			Assert.True( file_system.IsValid() );
+			Assert.True( file_system.SetBaseDirectory( base_dir ) );
+			Assert.False( file_system.AddArchive( "missing.zip" ) );
+			Assert.False( file_system.AddArchive( "plain.zip" ) );
+			Assert.True( file_system.AddArchive( "first.zip" ) );
+			Assert.True( file_system.AddArchive( "second.zip" ) );
+
+			Assert.Equal( "first", FileSystemTests.ReadAll( file_system.FileOpen( "SCRIPT\\start.ks" ) ) );
+			Assert.False( file_system.IsExistentFile( "click.ogg" ) );
+			Assert.False( file_system.AddAutoPath( "voice" ) );
+			Assert.True( file_system.AddAutoPath( "sound/se" ) );
+			Assert.Equal( "click", FileSystemTests.ReadAll( file_system.FileOpen( "click.ogg" ) ) );
+			Assert.False( file_system.IsExistentFile( "start.ks" ) );
+
+			file_system.AddAutoPathForAllFolder();
+			Assert.True( file_system.IsExistentFile( "start.ks" ) );
+			Assert.IsType<FileWfNull>( file_system.FileOpen( "nothing.ks" ) );
+		}
+	}
+
+	static void MakeZip( string path, params string[] names_and_texts )
+	{
+		using( System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.Open( path, System.IO.Compression.ZipArchiveMode.Create ) )
+		{
+			for( int i = 0; i < names_and_texts.Length; i += 2 )
+			{
+				using( StreamWriter writer = new StreamWriter( zip.CreateEntry( names_and_texts[i] ).Open() ) )
+				{
+					writer.Write( names_and_texts[i + 1] );
+				}
+			}
+		}
+	}
+}
