@@ -68,10 +68,11 @@ KagScript* Kag(Handle* data)
 	return static_cast<KagScript*>(data->ptr);
 }
 
-std::string TagKeyName(std::string name)
+// Tag names are matched without regard to case.
+uint64_t TagKey(std::string name)
 {
 	std::transform(name.begin(), name.end(), name.begin(), [](unsigned char c) { return static_cast<char>(tolower(c)); });
-	return name;
+	return NameKey(name);
 }
 
 void SkipSpaces(const std::string& text, size_t& pos, size_t end)
@@ -270,19 +271,19 @@ EXPORT void DLL_KAG_SetOnScenarioLoadFunction(Handle* data, OnScenarioLoadCallBa
 
 EXPORT uint64_t DLL_KAG_GetKey(Handle* /*data*/, const char* tag_name)
 {
-	return NameKey(TagKeyName(tag_name));
+	return TagKey(tag_name);
 }
 
 EXPORT uint64_t DLL_KAG_AddTag(Handle* data, const char* tag_name, KagCallBack call_back)
 {
-	uint64_t key = NameKey(TagKeyName(tag_name));
+	uint64_t key = TagKey(tag_name);
 	Kag(data)->tags[key] = std::make_pair(std::string(tag_name), call_back);
 	return key;
 }
 
 EXPORT void DLL_KAG_RemoveTag(Handle* data, const char* tag_name)
 {
-	Kag(data)->tags.erase(NameKey(TagKeyName(tag_name)));
+	Kag(data)->tags.erase(TagKey(tag_name));
 }
 
 EXPORT void DLL_KAG_LoadScenario(Handle* data, const char* file_name)
@@ -352,7 +353,7 @@ EXPORT BOOL32 DLL_KAG_Exec(Handle* data)
 			kag->passed_labels.emplace_back(kag->file, element.name);
 			continue;
 		}
-		uint64_t key = NameKey(TagKeyName(element.name));
+		uint64_t key = TagKey(element.name);
 		auto it = kag->tags.find(key);
 		if (kag->tags.end() == it) continue;
 		TagSupport support{kag, &element, key};
