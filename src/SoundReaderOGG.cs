@@ -112,7 +112,8 @@ public class SoundReaderOGG : IDisposable
     /// 解放
     protected void Dispose(bool is_release_managed_code)
     {
-        if (true == is_disposed_)
+        // A reader whose constructor threw before taking the DLL has nothing to delete.
+        if (true == is_disposed_ || null == dll_reader_ogg_)
         {
             return;
         }

@@ -104,7 +104,8 @@ public class KagTagSupport : IDisposable
 	/// <param name="is_release_managed_code">manage.code を開放するか</param>
 	protected void Dispose( bool is_release_managed_code )
 	{
-		if(is_disposed_)
+		// When the constructor threw, there is no scratch variant.
+		if(is_disposed_ || null == result_)
 		{
 			return;
 		}
@@ -607,7 +608,8 @@ public partial class KagScript : IDisposable
 	/// <param name="is_release_managed_code">manage.code を開放するか</param>
 	protected void Dispose( bool is_release_managed_code )
 	{
-		if(is_disposed_)
+		// A script whose constructor threw holds no native script.
+		if(is_disposed_ || null == dll_kag_script_)
 		{
 			return;
 		}

@@ -310,7 +310,8 @@ public class TJSScript : IDisposable
 	/// <param name="is_release_managed_code">manage.code を開放するか</param>
 	protected void Dispose( bool is_release_managed_code )
 	{
-		if(is_disposed_)
+		// A script whose constructor threw holds no native script.
+		if(is_disposed_ || null == dll_tjs_script_)
 		{
 			return;
 		}

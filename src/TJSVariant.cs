@@ -54,7 +54,8 @@ public class TJSVariant : TJSVariantRef, IDisposable
 	/// <param name="is_release_managed_code">manage.code を開放するか</param>
 	protected void Dispose( bool is_release_managed_code )
 	{
-		if(is_disposed_)
+		// A variant whose constructor threw holds no native variant.
+		if(is_disposed_ || null == dll_tjs_variant_)
 		{
 			return;
 		}

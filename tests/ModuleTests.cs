@@ -21,6 +21,13 @@ public class ModuleTests
 		Assert.Null( dll.call );
 		Assert.Null( DLLManager.cm3d2dll );
 		Assert.Throws<ArgumentNullException>( () => new CsvParser() );
+		// Half-built wrappers are still finalized, and must not reach for the module.
+		Assert.Throws<ArgumentNullException>( () => new TJSVariant() );
+		Assert.Throws<ArgumentNullException>( () => new TJSScript( null ) );
+		Assert.Throws<ArgumentNullException>( () => new KagScript( null ) );
+		Assert.Throws<ArgumentNullException>( () => new KagTagSupport( IntPtr.Zero ) );
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
 
 		DLLManager.Initialize();
 		Assert.NotNull( DLLManager.cm3d2dll.call );
