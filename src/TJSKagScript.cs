@@ -560,11 +560,11 @@ public partial class KagScript : IDisposable
 
 		// The replacement is written as UTF-8, so a name can need more bytes than it has
 		// characters. "a.ks" is 4 bytes, but 10 Japanese characters are 30 bytes. The stream's
-		// capacity is dest_size, and a longer write throws NotSupportedException.
+		// capacity is dest_size, so a longer name is cut to fit.
 		byte[] bytes = System.Text.Encoding.UTF8.GetBytes( replace_filename );
 
 		UnmanagedMemoryStream dest_stream = new UnmanagedMemoryStream( (byte*)dest.ToPointer(), dest_size, dest_size, FileAccess.Write );
-		dest_stream.Write( bytes, 0, bytes.Length );
+		dest_stream.Write( bytes, 0, Math.Min( bytes.Length, dest_size ) );
 	}
 
 	public void OnScenarioLoadEvent( [In] string file_name, [In]string label_name )

@@ -38,6 +38,11 @@ public class KagTests
 				Assert.False( kag.Exec() );
 				Assert.False( kag.IsExecScenario() );
 				Assert.Equal( "second", kag.GetCurrentLabel() );
+
+				// A name longer than the buffer is cut to fit; no such file is found.
+				kag.SetReplaceEvent( name => new string( 'あ', 400 ) );
+				kag.LoadScenario( "alias.ks" );
+				Assert.Equal( "second", kag.GetCurrentLabel() );
 			}
 			Assert.Equal( new[] { "load scene.ks ''", "label False", "show name=alice face=big smile", "wait time=100",
 				"show name=bob", "wait", "label False", "show name=carol flag=true" }, log );
