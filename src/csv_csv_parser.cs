@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -89,8 +90,8 @@ public class CsvParser : ACsvParser
     /// ファイルを開く
     public bool Open(AFileBase file)
     {
-        // An invalid file returns false without touching the native parser.
-        if (false == file.IsValid())
+        // An invalid file or parser returns false without touching the native parser.
+        if (IntPtr.Zero == class_ptr_ || false == file.IsValid())
         {
             return false;
         }
@@ -217,8 +218,8 @@ public class CsvParser : ACsvParser
         var array = str.Split(separator);
         NDebug.Assert(3 == array.Length, "Vector3形式ではありません");
 
-        // float.Parse follows the current culture's decimal separator.
-        return new Vector3(float.Parse(array[0]), float.Parse(array[1]), float.Parse(array[2]));
+        // The data's decimal separator is '.', whatever the current culture.
+        return new Vector3(float.Parse(array[0], CultureInfo.InvariantCulture), float.Parse(array[1], CultureInfo.InvariantCulture), float.Parse(array[2], CultureInfo.InvariantCulture));
     }
 
     //================================================================================================================//
@@ -237,13 +238,13 @@ public class CsvParser : ACsvParser
     /// X上限取得
     public override int max_cell_x
     {
-        get { return dll_csv_parser_.GetMaxCellX(class_ptr_); }
+        get { return (IntPtr.Zero == class_ptr_) ? 0 : dll_csv_parser_.GetMaxCellX(class_ptr_); }
     }
 
     /// Y上限取得
     public override int max_cell_y
     {
-        get { return dll_csv_parser_.GetMaxCellY(class_ptr_); }
+        get { return (IntPtr.Zero == class_ptr_) ? 0 : dll_csv_parser_.GetMaxCellY(class_ptr_); }
     }
 
     //================================================================================================================//
@@ -256,7 +257,7 @@ public class CsvParser : ACsvParser
             return;
         }
 
-        // After disposal the pointer is zero, so most accessors return their defaults.
+        // After disposal the pointer is zero, so the accessors return their defaults.
         if (IntPtr.Zero != class_ptr_)
         {
             dll_csv_parser_.DeleteCsvParser(class_ptr_);

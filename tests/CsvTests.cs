@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -81,6 +82,14 @@ public class CsvTests
 		{
 			Vector3 vector = parser.GetCellAsVector3( 0, 0 );
 			Assert.Equal( new[] { 1.5f, 0f, -2f }, new[] { vector.x, vector.y, vector.z } );
+
+			// Dotted decimals read the same under a locale with a decimal comma.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo( "de-DE" );
+			vector = parser.GetCellAsVector3( 0, 0 );
+			CultureInfo.CurrentCulture = culture;
+			Assert.Equal( new[] { 1.5f, 0f, -2f }, new[] { vector.x, vector.y, vector.z } );
+
 			Exception error = Assert.Throws<Exception>( () => parser.GetCellAsVector3( 1, 0 ) );
 			Assert.Equal( "Vector3形式ではありません", error.Message );
 		}
