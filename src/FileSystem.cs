@@ -86,7 +86,7 @@ public class FileSystemWindows : AFileSystemBase
 	/// ベースディレクトリを再設定する
 	/// </summary>
 	/// <param name="f_strPathFileName">アプリケーション位置からの相対パス</param>
-	/// <returns>如果设置成功返回 true</returns>
+	/// <returns>設定に成功すれば true</returns>
 	public bool SetBaseDirectory( string f_strPathFileName )
 	{
 		return file_system_.SetBaseDirectory( ref data_, f_strPathFileName );
@@ -243,7 +243,7 @@ public class FileSystemArchive : AFileSystemBase
 	/// ベースディレクトリを再設定する
 	/// </summary>
 	/// <param name="path">アプリケーション位置からの相対パスファイル名</param>
-	/// <returns>如果设置成功返回 true</returns>
+	/// <returns>設定に成功すれば true</returns>
 	public bool SetBaseDirectory( string path )
 	{
 		return dll_.call.file_system.SetBaseDirectory( ref file_system_, path );

@@ -213,7 +213,7 @@ public class TJSScript : IDisposable
 	/// 指定したスクリプトファイルを評価する
 	/// </summary>
 	/// <param name="file">評価するスクリプトのファイル</param>
-	/// <param name="result">評価结果</param>
+	/// <param name="result">評価結果</param>
 	public void EvalScript( AFileBase file, TJSVariant result )
 	{
 		DLLFile.Data	file_data = file.object_data;
