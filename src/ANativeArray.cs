@@ -55,7 +55,7 @@ public abstract class ANativeArray : IDisposable
 		}
 
 		// 無効な値をセットしておくことで何かあった場合に例外を発生させる
-		class_ptr_ = ( IntPtr )0;
+		class_ptr_ = IntPtr.Zero;
 
 		// After disposal, Length and the indexer throw NullReferenceException.
 		dll_ = null;

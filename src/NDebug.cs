@@ -7,7 +7,7 @@ public static class NDebug
     {
         // WinMessageBox takes the text before the caption, so the arguments go in the reverse of
         // this method's order.
-        NUty.WinMessageBox( NUty.GetWindowHandle(), f_strMsg, f_strTitle, ( uint )0 );
+        NUty.WinMessageBox( NUty.GetWindowHandle(), f_strMsg, f_strTitle, 0 );
     }
 
     public static void Warning( bool condition, string message )
@@ -25,10 +25,10 @@ public static class NDebug
         StackFrame stack_frame = new StackFrame( 1, true );
         string file_name = stack_frame.GetFileName();
         int line_number = stack_frame.GetFileLineNumber();
-        string message_tile = "Warning";
+        string message_title = "Warning";
         string message_text = file_name + "(" + line_number + ") \n" + message;
 
-        NUty.WinMessageBox( NUty.GetWindowHandle(), message_text, message_tile, ( uint )0 );
+        NUty.WinMessageBox( NUty.GetWindowHandle(), message_text, message_title, 0 );
     }
 
 
@@ -43,13 +43,13 @@ public static class NDebug
             StackFrame stack_frame = new StackFrame( 1, true );
             string file_name = stack_frame.GetFileName();
             int line_number = stack_frame.GetFileLineNumber();
-            string message_tile = "Error";
+            string message_title = "Error";
             string message_text = file_name + "(" + line_number + ") \nNullPointerException";
 
             // Logged first so the failure reaches the Unity log before the dialog appears and the
             // exception is thrown.
             UnityEngine.Debug.LogError( "NAssert! NullPointerException" );
-            NUty.WinMessageBox( NUty.GetWindowHandle(), message_text, message_tile, ( uint )0 );
+            NUty.WinMessageBox( NUty.GetWindowHandle(), message_text, message_title, 0 );
             throw new Exception( "NullPointerException" );
         }
     }
@@ -61,11 +61,11 @@ public static class NDebug
             StackFrame stack_frame = new StackFrame( 1, true );
             string file_name = stack_frame.GetFileName();
             int line_number = stack_frame.GetFileLineNumber();
-            string message_tile = "Error";
+            string message_title = "Error";
             string message_text = file_name + "(" + line_number + ") \n" + message;
 
             UnityEngine.Debug.LogError( "NAssert! " + message );
-            NUty.WinMessageBox( NUty.GetWindowHandle(), message_text, message_tile, ( uint )0 );
+            NUty.WinMessageBox( NUty.GetWindowHandle(), message_text, message_title, 0 );
             // Throws after the dialog so the failed check also stops the caller.
             throw new Exception( message );
         }
@@ -85,11 +85,11 @@ public static class NDebug
         StackFrame stack_frame = new StackFrame( 1, true );
         string file_name = stack_frame.GetFileName();
         int line_number = stack_frame.GetFileLineNumber();
-        string message_tile = "Error";
+        string message_title = "Error";
         string message_text = file_name + "(" + line_number + ") \n" + message;
 
         UnityEngine.Debug.LogError( "NAssert! " + message );
-        NUty.WinMessageBox( NUty.GetWindowHandle(), message_text, message_tile, ( uint )0 );
+        NUty.WinMessageBox( NUty.GetWindowHandle(), message_text, message_title, 0 );
         throw new Exception( message );
     }
 
@@ -109,11 +109,11 @@ public static class NDebug
         // The message is built only once the check has failed, so an expensive message costs
         // nothing on success.
         string message = getMessage();
-        string message_tile = "Error";
+        string message_title = "Error";
         string message_text = file_name + "(" + line_number + ") \n" + message;
 
         UnityEngine.Debug.LogError( "NAssert! " + message );
-        NUty.WinMessageBox( NUty.GetWindowHandle(), message_text, message_tile, ( uint )0 );
+        NUty.WinMessageBox( NUty.GetWindowHandle(), message_text, message_title, 0 );
         throw new Exception( message );
     }
 }

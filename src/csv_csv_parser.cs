@@ -262,7 +262,7 @@ public class CsvParser : ACsvParser
         {
             dll_csv_parser_.DeleteCsvParser(class_ptr_);
         }
-        class_ptr_ = (IntPtr)0;
+        class_ptr_ = IntPtr.Zero;
         dll_ = null;
         dll_csv_parser_ = null;
 
