@@ -79,9 +79,7 @@ public class KagTagSupport : IDisposable
 	//==============================================================================
 	public ulong GetClassUniqueid()
 	{
-		ulong key = dll_kag_tag_support.GetClassUniqueid( object_ptr_ );
-
-		return key;
+		return dll_kag_tag_support.GetClassUniqueid( object_ptr_ );
 	}
 
 

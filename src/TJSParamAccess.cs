@@ -79,9 +79,7 @@ public class TJSParamAccess
 	public ulong GetClassUniqueId()
 	{
 		// This ID selects the TJSScript in TJSFunctionEvent's registry.
-		ulong key = dll_param_access_.GetClassUniqueId( param_access_ptr_ );
-
-		return key;
+		return dll_param_access_.GetClassUniqueId( param_access_ptr_ );
 	}
 
 
@@ -93,9 +91,7 @@ public class TJSParamAccess
 	public ulong GetFunctionNameKey()
 	{
 		// CallFunction uses this key to find the managed delegate registered by AddFunction.
-		ulong key = dll_param_access_.GetNameKey( param_access_ptr_ );
-
-		return key;
+		return dll_param_access_.GetNameKey( param_access_ptr_ );
 	}
 
 }

@@ -76,9 +76,7 @@ public class TJSVariantRef
 	/// <returns></returns>
 	public int AsInteger()
 	{
-		int result = dll_tjs_variant_.AsInteger( ref data_ );
-
-		return result;
+		return dll_tjs_variant_.AsInteger( ref data_ );
 	}
 
 
@@ -90,7 +88,7 @@ public class TJSVariantRef
 	public bool AsBool()
 	{
 		// Any nonzero integer counts as true, e.g. 4 and -1 both give true. Only 0 gives false.
-		return AsInteger() != 0? true : false;
+		return AsInteger() != 0;
 	}
 
 
@@ -101,8 +99,7 @@ public class TJSVariantRef
 	/// <returns></returns>
 	public float AsReal()
 	{
-		float result = dll_tjs_variant_.AsReal( ref data_ );
-		return result;
+		return dll_tjs_variant_.AsReal( ref data_ );
 	}
 
 
