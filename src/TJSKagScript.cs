@@ -132,7 +132,7 @@ public partial class KagScript : IDisposable
 	private Cm3D2Dll					dll_				= null;
 	private DLLKagScript				dll_kag_script_		= null;
 	
-	private OnLabelCallBack				on_lbel_callback_	= null;
+	private OnLabelCallBack				on_label_callback_	= null;
 	private ReplaceCallBack				replace_callback_	= null;
 	private OnScenarioLoadCallBack		on_scenario_load_callback_ = null;
 
@@ -157,7 +157,7 @@ public partial class KagScript : IDisposable
 	/// <summary>
 	/// Keyed by the key AddTag returns, which CallTag later receives from the native side.
 	/// </summary>
-	private Dictionary<ulong, TagCallBackData>	tag_callbacl_list_	= new Dictionary<ulong, TagCallBackData>();
+	private Dictionary<ulong, TagCallBackData>	tag_callback_list_	= new Dictionary<ulong, TagCallBackData>();
 
 
 
@@ -253,7 +253,7 @@ public partial class KagScript : IDisposable
 		// warning.
 		ulong tag_key = dll_kag_script_.GetKey( ref data_, tag_name );
 
-		if(!tag_callbacl_list_.ContainsKey( tag_key ))
+		if(!tag_callback_list_.ContainsKey( tag_key ))
 		{
 			TagCallBackData tag_callback_data = new TagCallBackData();
 
@@ -261,7 +261,7 @@ public partial class KagScript : IDisposable
 			tag_callback_data.target_tag_key	= dll_kag_script_.AddTag( ref data_, tag_name, static_kag_event_call_back_.delegate_object );
 			tag_callback_data.tag_name			= tag_name;
 
-			tag_callbacl_list_.Add( tag_callback_data.target_tag_key, tag_callback_data );
+			tag_callback_list_.Add( tag_callback_data.target_tag_key, tag_callback_data );
 		}
 		else
 		{
@@ -289,7 +289,7 @@ public partial class KagScript : IDisposable
 
 	public void SetonLabelCallBack( OnLabelCallBack call_back_function )
 	{
-		on_lbel_callback_ = call_back_function.Invoke;
+		on_label_callback_ = call_back_function.Invoke;
 	}
 
 
@@ -303,9 +303,9 @@ public partial class KagScript : IDisposable
 		// The native RemoveTag runs even when the tag was never registered through this list.
 		ulong tag_key = dll_kag_script_.GetKey( ref data_, tag_name );
 
-		if(tag_callbacl_list_.ContainsKey( tag_key ))
+		if(tag_callback_list_.ContainsKey( tag_key ))
 		{
-			tag_callbacl_list_.Remove( tag_key );
+			tag_callback_list_.Remove( tag_key );
 		}
 
 		dll_kag_script_.RemoveTag( ref data_, tag_name );
@@ -320,12 +320,12 @@ public partial class KagScript : IDisposable
 	{
 		// The list is cleared only after the loop, because removing entries during foreach would
 		// throw.
-		foreach(KeyValuePair<ulong, TagCallBackData> data in tag_callbacl_list_)
+		foreach(KeyValuePair<ulong, TagCallBackData> data in tag_callback_list_)
 		{
 			dll_kag_script_.RemoveTag( ref data_, data.Value.tag_name );
 		}
 		
-		tag_callbacl_list_.Clear();
+		tag_callback_list_.Clear();
 	}
 
 
@@ -529,9 +529,9 @@ public partial class KagScript : IDisposable
 	public bool CallTag( ulong tag_key, KagTagSupport support_class )
 	{
 		// An unknown key returns false, asking the native side to stop.
-		if(tag_callbacl_list_.ContainsKey( tag_key ))
+		if(tag_callback_list_.ContainsKey( tag_key ))
 		{
-			var tag_callback_data = tag_callbacl_list_[tag_key];
+			var tag_callback_data = tag_callback_list_[tag_key];
 
 			bool result		= tag_callback_data.delegate_object.Invoke( support_class );
 
@@ -575,9 +575,9 @@ public partial class KagScript : IDisposable
 
 	public void CallOnLabelEvent( bool readed )
 	{
-		if(on_lbel_callback_ != null)
+		if(on_label_callback_ != null)
 		{
-			on_lbel_callback_.Invoke( readed );
+			on_label_callback_.Invoke( readed );
 		}
 	}
 
@@ -621,7 +621,7 @@ public partial class KagScript : IDisposable
 		static_replace_event_call_back_.Free();
 		static_onscenarioload_event_call_back_.Free();
 
-		tag_callbacl_list_.Clear();
+		tag_callback_list_.Clear();
 
 		dll_kag_script_.Delete( ref data_ );
 

@@ -15,7 +15,7 @@ public class TJSScript : IDisposable
 
 	/// <summary> 関数を管理するリスト </summary>
 	private Dictionary<ulong,
-		FunctionCallBackData>			function_callbacl_list_ = new Dictionary<ulong, FunctionCallBackData>();
+		FunctionCallBackData>			function_callback_list_ = new Dictionary<ulong, FunctionCallBackData>();
 	
 	private bool						is_disposed_		= false;
 
@@ -114,7 +114,7 @@ public class TJSScript : IDisposable
 		data.function_name_key	= dll_tjs_script_.AddMemberFunction( ref data_, function_name, static_tjs_function_call_back_.delegate_object );
 
 		// 登録しておく
-		function_callbacl_list_.Add( data.function_name_key, data );
+		function_callback_list_.Add( data.function_name_key, data );
 	}
 
 
@@ -258,7 +258,7 @@ public class TJSScript : IDisposable
 		ulong function_name_key = param_access.GetFunctionNameKey();
 
 		// 登録されていない。
-		if(function_callbacl_list_.ContainsKey( function_name_key ) == false)
+		if(function_callback_list_.ContainsKey( function_name_key ) == false)
 		{
 			NDebug.Assert( "関数名キーから関数を特定できませんでした\n function_name_key:" + function_name_key );
 		}
@@ -281,7 +281,7 @@ public class TJSScript : IDisposable
 			result = new TJSVariantRef( result_ptr );
 		}
 
-		var data = function_callbacl_list_[ function_name_key ];
+		var data = function_callback_list_[ function_name_key ];
 		data.delegate_object.Invoke( param, result );
 	}
 
